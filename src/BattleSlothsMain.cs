@@ -15,7 +15,8 @@ public class BattleSlothsMain : MonoBehaviour {
     public enum BSGameState {
         MAIN = 0,
         MATCH = 1,
-        AAR = 2
+        AAR = 2,
+        PLAYERS = 3
     }
 
     public enum BSGameMenu {
@@ -172,9 +173,7 @@ public class BattleSlothsMain : MonoBehaviour {
         int bombPoints = 0;
         foreach (PlayerSpawner p in myPlayerSpawners) {
             if (p.IsPlaying() && p.myTeam == team) {
-                // Bomb points also sit in the shared TeamInfo, so the first playing member answers
-                // for the team.
-                return p.myTeamInfo.BombPoints;
+                bombPoints += p.myBombPoints;
             }
         }
         return bombPoints;

@@ -4,7 +4,7 @@ using Pathfinding;
 namespace Battlesloths
 {
     [RequireComponent (typeof(Seeker))]
-    public class AIPath2D : AIPathBase {
+    public class AIPath2D : AIPathAgent {
 
     	private const float MAX_STOPPED_TIME = 2.0f;
 		private SlothController    sc;
