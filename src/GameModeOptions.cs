@@ -44,7 +44,7 @@ public class GameModeOptions {
             // TimedGoldenSlice
             new GameModeOptions(Option(MatchOptions.TARGETSLICES, 5), Option(MatchOptions.NUKETIMER, 60), Option(MatchOptions.TIMELIMIT, 120)),
             // Colabomb
-            new GameModeOptions(Option(MatchOptions.COLABOMBPOINTS, 3), Option(MatchOptions.NUKETIMER, 60)),
+            new GameModeOptions(Option(MatchOptions.COLABOMBPOINTS, 2), Option(MatchOptions.NUKETIMER, 60)),
             // SlothHunt
             new GameModeOptions(Option(MatchOptions.KILLS, 10), Option(MatchOptions.NUKETIMER, 60)),
             // TimedSlothHunt

@@ -196,7 +196,9 @@ public class WeaponUser : MonoBehaviour {
     }
 
     public void StopFiring() {
-        myWeapon.ReleaseTrigger();
+        if (myWeapon) {
+            myWeapon.ReleaseTrigger();
+        }
     }
 
 

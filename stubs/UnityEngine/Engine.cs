@@ -23,7 +23,8 @@ namespace UnityEngine
         internal static void ReportException(Exception ex, Object context, string message)
         {
             Exceptions.Add(ex);
-            Debug.LogError(ex.GetType().Name + " in " + context?.GetType().Name + "." + message + ": " + ex.Message + "\n" + ex.StackTrace);
+            string where = ex.StackTrace?.Split('\n')[0].Trim();
+            Debug.LogError(ex.GetType().Name + " in " + context?.GetType().Name + "." + message + ": " + ex.Message + " " + where);
         }
 
         /// <summary>Makes an asset: it gets no messages, is never found and survives scene loads.</summary>
