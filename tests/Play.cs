@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using BehaviorDesigner.Runtime;
+using Battlesloths;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts matches through the example's scenes and drives frames, as the game would run.</summary>
+static class Play
+{
+    public static BattleSlothsMain Main { get { return BattleSlothsMain.Instance; } }
+
+    public static PlayerSpawner Spawner(int player) { return Main.myPlayerSpawners[player]; }
+
+    public static SlothController Sloth(int player) { return Spawner(player).MySpawnedEntity.GetComponent<SlothController>(); }
+
+    /// <summary>Loads the first scene and the level with the given number of bots, and runs until they have spawned.</summary>
+    public static void Start(MatchSettings.GameMode mode = MatchSettings.GameMode.SlothHunt, int bots = 4, int seed = 1)
+    {
+        Debug.Output = TextWriter.Null;
+        Debug.ErrorOutput = TextWriter.Null;
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "battlesloths-tests");
+        Match.Start(mode, seed, bots);
+        RunUntil(() => MatchSettings.Instance.GetMatchActive()
+            && Enumerable.Range(0, bots).All(i => Spawner(i).myState == PlayerSpawner.SpawnerState.Spawned));
+    }
+
+    /// <summary>Starts a match and stops the bots' own minds, so the test moves them.</summary>
+    public static void StartStill(MatchSettings.GameMode mode = MatchSettings.GameMode.SlothHunt, int bots = 2)
+    {
+        Start(mode, bots);
+        for (int i = 0; i < bots; i++) Freeze(Sloth(i));
+    }
+
+    public static void Freeze(SlothController sc)
+    {
+        sc.GetComponent<BehaviorTree>().enabled = false;
+        sc.GetComponent<AIPath2D>().enabled = false;
+        sc.AIMoveAxis = Vector2.zero;
+        sc.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+    }
+
+    /// <summary>Runs frames until the sloth has left its spawn state.</summary>
+    public static void Ready(SlothController sc) { RunUntil(() => !sc.IsSpawning); }
+
+    public static void Place(Component c, float x, float y)
+    {
+        c.transform.position = new Vector3(x, y, 0);
+        var rb = c.GetComponent<Rigidbody2D>();
+        if (rb != null) rb.velocity = Vector2.zero;
+    }
+
+    public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(); }
+
+    public static void Seconds(float s) { Engine.Run(s); }
+
+    public static void RunUntil(Func<bool> done, float maxSeconds = 60f)
+    {
+        float end = Time.time + maxSeconds;
+        while (!done())
+        {
+            if (Time.time > end) throw new TimeoutException("condition not reached in " + maxSeconds + " s");
+            Engine.Step();
+        }
+    }
+
+    public static T Spawn<T>(GameObject prefab, float x, float y) where T : Component
+    {
+        return EZ_Pooling.EZ_PoolManager.Spawn(prefab.transform, new Vector3(x, y, 0), Quaternion.identity).GetComponent<T>();
+    }
+}

@@ -1,0 +1,187 @@
+using System.IO;
+using System.Reflection;
+using Rewired;
+using UnityEngine;
+using UnityEngine.Audio;
+using Xunit;
+
+public class StartupTests
+{
+    static void LoadMain()
+    {
+        Debug.Output = TextWriter.Null;
+        Game.Setup(1);
+        Engine.LoadScene(Game.MainScene);
+        Engine.Step();
+    }
+
+    [Fact]
+    public void LevelLoadKeepsTheSingletonsAndCoversTheLoadWithTheLoadingScreen()
+    {
+        LoadMain();
+        var main = BattleSlothsMain.Instance;
+        var settings = MatchSettings.Instance;
+        main.LoadLevel(Game.LevelScene);
+        Assert.True(main.loadingScreen.activeSelf);
+        Engine.Step();
+        GameObject firstLevel = GameObject.Find("Level");
+        Assert.NotNull(firstLevel);
+        Assert.False(main.loadingScreen.activeSelf);
+
+        main.LoadLevel(Game.LevelScene);
+        Engine.Step();
+        Assert.True(firstLevel == null);
+        Assert.NotNull(GameObject.Find("Level"));
+        Assert.Same(main, BattleSlothsMain.Instance);
+        Assert.True(main != null && settings != null && SystemControllerManager.Instance != null);
+    }
+
+    [Fact]
+    public void ASecondCopyOfTheFirstSceneLeavesTheFirstSingletons()
+    {
+        LoadMain();
+        var main = BattleSlothsMain.Instance;
+        var settings = MatchSettings.Instance;
+        Engine.LoadScene(Game.MainScene);
+        Engine.Step();
+        Assert.Same(main, BattleSlothsMain.Instance);
+        Assert.Same(settings, MatchSettings.Instance);
+        Assert.Single(Object.FindObjectsOfType<BattleSlothsMain>());
+        Assert.Single(Object.FindObjectsOfType<MatchSettings>());
+        Assert.Equal(4, Object.FindObjectsOfType<PlayerSpawner>().Length);
+    }
+
+    [Fact]
+    public void SavedOptionsSetTheMixerLevelsAndDefaultsApplyWithoutThem()
+    {
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "battlesloths-options-test");
+        Directory.CreateDirectory(Application.persistentDataPath);
+        string file = Path.Combine(Application.persistentDataPath, SaveLoad.FileName);
+        File.WriteAllText(file, "{\"MusicVolume\": -12, \"SFXVolume\": -3.5}");
+        LoadMain();
+        var mixer = (AudioMixer)typeof(BattleSlothsMain).GetField("_masterMixer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BattleSlothsMain.Instance);
+        Assert.True(mixer.GetFloat("musicVol", out float music));
+        Assert.True(mixer.GetFloat("sfxVol", out float sfx));
+        Assert.Equal(-12f, music);
+        Assert.Equal(-3.5f, sfx);
+
+        File.Delete(file);
+        LoadMain();
+        mixer = (AudioMixer)typeof(BattleSlothsMain).GetField("_masterMixer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BattleSlothsMain.Instance);
+        mixer.GetFloat("musicVol", out music);
+        Assert.Equal(0f, music);
+    }
+
+    [Fact]
+    public void LoadMenuOpensTheMenuOfItsEnumAndReplacesTheLastOne()
+    {
+        LoadMain();
+        BattleSlothsMain.Instance.LoadMenu(BattleSlothsMain.BSGameMenu.Credits);
+        Engine.Step();
+        GameObject credits = GameObject.Find("Credits(Clone)");
+        Assert.NotNull(credits);
+        BattleSlothsMain.Instance.SetMenu(BattleSlothsMain.BSGameMenu.Options);
+        BattleSlothsMain.Instance.LoadMainMenu();
+        Engine.Step();
+        Assert.True(credits == null);
+        Assert.NotNull(GameObject.Find("Options(Clone)"));
+    }
+}
+
+public class ControllerTests
+{
+    static bool SystemOwns(Controller c) { return ReInput.players.SystemPlayer.controllers.ContainsController(c); }
+
+    static void Press(Joystick pad, int element)
+    {
+        pad.SetElement(element, 1f);
+        Play.Frames(2);
+        pad.SetElement(element, 0f);
+        Play.Frames(2);
+    }
+
+    [Fact]
+    public void APadJoinsTheNextOpenPlayerInARunningMatchAndEjectGivesItBack()
+    {
+        Play.Start(MatchSettings.GameMode.SlothHunt, bots: 3);
+        Joystick pad = ReInput.ConnectJoystick();
+        Assert.True(SystemOwns(pad));
+
+        Press(pad, Game.Pad.Start);
+        Player four = ReInput.players.GetPlayer(3);
+        Assert.True(four.controllers.ContainsController(pad));
+        Assert.False(SystemOwns(pad));
+        Assert.True(Play.Spawner(3).Connected);
+        Play.RunUntil(() => Play.Spawner(3).myState == PlayerSpawner.SpawnerState.Spawned);
+        Assert.False(Play.Spawner(3).isSlowBot);
+
+        Play.Spawner(3).Eject();
+        Assert.True(SystemOwns(pad));
+        Assert.False(four.controllers.ContainsController(pad));
+        Assert.Equal(PlayerSpawner.SpawnerState.Inactive, Play.Spawner(3).myState);
+    }
+
+    [Fact]
+    public void AnUnpluggedPadReturnsToItsPlayerWhenPluggedBackIn()
+    {
+        Play.Start(MatchSettings.GameMode.SlothHunt, bots: 3);
+        Joystick pad = ReInput.ConnectJoystick();
+        Press(pad, Game.Pad.Start);
+        Player four = ReInput.players.GetPlayer(3);
+
+        ReInput.DisconnectJoystick(pad);
+        Assert.Equal(0, four.controllers.joystickCount);
+        Assert.False(SystemOwns(pad));
+
+        ReInput.ConnectJoystick(pad);
+        Assert.True(four.controllers.ContainsController(pad));
+        Assert.False(SystemOwns(pad));
+    }
+
+    [Fact]
+    public void KeyboardAndMouseJoinTogetherWithTheirMapsEnabledAndEjectDisablesThem()
+    {
+        Play.Start(MatchSettings.GameMode.SlothHunt, bots: 3);
+        var keyboard = ReInput.controllers.Keyboard;
+        keyboard.SetKey(KeyCode.Return, true);
+        Play.Frames(2);
+        keyboard.SetKey(KeyCode.Return, false);
+        Play.Frames(2);
+
+        Player four = ReInput.players.GetPlayer(3);
+        Assert.True(four.controllers.hasMouse);
+        Assert.True(four.controllers.ContainsController(keyboard));
+        foreach (var map in four.controllers.maps.GetAllMaps()) Assert.True(map.enabled);
+        Play.RunUntil(() => Play.Spawner(3).IsAlive());
+
+        Play.Spawner(3).Eject();
+        Assert.False(four.controllers.hasMouse);
+        Assert.True(SystemOwns(keyboard) && SystemOwns(ReInput.controllers.Mouse));
+    }
+
+    [Fact]
+    public void NoPlayerJoinsInLastSlothStanding()
+    {
+        Play.Start(MatchSettings.GameMode.LastSlothStanding, bots: 3);
+        Joystick pad = ReInput.ConnectJoystick();
+        Press(pad, Game.Pad.Start);
+        Assert.True(SystemOwns(pad));
+        Assert.Equal(0, ReInput.players.GetPlayer(3).controllers.joystickCount);
+    }
+
+    [Fact]
+    public void ButtonUpHelpersSeeAReleaseByAPlayerOrTheSystem()
+    {
+        Play.Start(MatchSettings.GameMode.SlothHunt, bots: 3);
+        Joystick pad = ReInput.ConnectJoystick();
+        pad.SetElement(Game.Pad.A, 1f);
+        Play.Frames(1);
+        pad.SetElement(Game.Pad.A, 0f);
+        Engine.Step();
+        Assert.True(BSUI.SystemButtonUp(BSUI.Accept));
+        Assert.False(BSUI.ActivePlayersButtonUp(BSUI.Accept));
+        Assert.True(BSUI.MasterAllButtonUp(BSUI.Accept));
+        Engine.Step();
+        Assert.False(BSUI.MasterAllButtonUp(BSUI.Accept));
+    }
+}
