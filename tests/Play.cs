@@ -67,6 +67,18 @@ static class Play
         }
     }
 
+    /// <summary>Plugs a pad in and presses its join button in the running match; runs until its sloth can be steered.</summary>
+    public static Rewired.Joystick JoinPad(int player)
+    {
+        Rewired.Joystick pad = Rewired.ReInput.ConnectJoystick();
+        pad.SetElement(Game.Pad.Start, 1f);
+        Frames(2);
+        pad.SetElement(Game.Pad.Start, 0f);
+        RunUntil(() => Spawner(player).IsAlive());
+        Ready(Sloth(player));
+        return pad;
+    }
+
     public static T Spawn<T>(GameObject prefab, float x, float y) where T : Component
     {
         return EZ_Pooling.EZ_PoolManager.Spawn(prefab.transform, new Vector3(x, y, 0), Quaternion.identity).GetComponent<T>();
