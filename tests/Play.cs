@@ -18,20 +18,21 @@ static class Play
     public static SlothController Sloth(int player) { return Spawner(player).MySpawnedEntity.GetComponent<SlothController>(); }
 
     /// <summary>Loads the first scene and the level with the given number of bots, and runs until they have spawned.</summary>
-    public static void Start(MatchSettings.GameMode mode = MatchSettings.GameMode.SlothHunt, int bots = 4, int seed = 1)
+    public static void Start(MatchSettings.GameMode mode = MatchSettings.GameMode.SlothHunt, int bots = 4, int seed = 1, Action beforeLevel = null)
     {
         Debug.Output = TextWriter.Null;
         Debug.ErrorOutput = TextWriter.Null;
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "battlesloths-tests");
         Match.Start(mode, seed, bots);
+        beforeLevel?.Invoke();
         RunUntil(() => MatchSettings.Instance.GetMatchActive()
             && Enumerable.Range(0, bots).All(i => Spawner(i).myState == PlayerSpawner.SpawnerState.Spawned));
     }
 
     /// <summary>Starts a match and stops the bots' own minds, so the test moves them.</summary>
-    public static void StartStill(MatchSettings.GameMode mode = MatchSettings.GameMode.SlothHunt, int bots = 2)
+    public static void StartStill(MatchSettings.GameMode mode = MatchSettings.GameMode.SlothHunt, int bots = 2, Action beforeLevel = null)
     {
-        Start(mode, bots);
+        Start(mode, bots, 1, beforeLevel);
         for (int i = 0; i < bots; i++) Freeze(Sloth(i));
     }
 
@@ -77,6 +78,32 @@ static class Play
         RunUntil(() => Spawner(player).IsAlive());
         Ready(Sloth(player));
         return pad;
+    }
+
+    public static MatchOptionHelper Option(GameModeOptions.MatchOptions option)
+    {
+        return MatchSettings.Instance.GetModeMatchOptionHelper(option);
+    }
+
+    /// <summary>A still sloth, out of its spawn state, at the given spot.</summary>
+    public static SlothController At(int player, float x, float y)
+    {
+        var sc = Sloth(player);
+        Freeze(sc);
+        Ready(sc);
+        Place(sc, x, y);
+        Frames(2);
+        return sc;
+    }
+
+    /// <summary>Hands the sloth a fresh weapon from the pool, aimed along the given direction.</summary>
+    public static T Arm<T>(SlothController sc, GameObject prefab, float aimX = 1f, float aimY = 0f) where T : WeaponPickup
+    {
+        var weapon = Spawn<T>(prefab, 0, 0);
+        sc.GetComponent<WeaponUser>().EquipWeapon(weapon);
+        sc.Aim(new Vector2(aimX, aimY));
+        Seconds(0.5f);
+        return weapon;
     }
 
     public static T Spawn<T>(GameObject prefab, float x, float y) where T : Component
