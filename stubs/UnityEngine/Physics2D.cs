@@ -272,7 +272,7 @@ namespace UnityEngine
             {
                 float R = h.x + r;
                 Vector2 m = origin - c;
-                if (m.sqrMagnitude <= R * R)
+                if (m.sqrMagnitude < R * R)
                 {
                     Vector2 n = m.sqrMagnitude > 1e-10f ? m.normalized : -dir;
                     hit = new RaycastHit2D { collider = col, point = origin, normal = n, distance = 0f };
@@ -289,7 +289,7 @@ namespace UnityEngine
             }
             Vector2 e = h + new Vector2(r, r);
             Vector2 lo = c - e, hi = c + e;
-            if (origin.x >= lo.x && origin.x <= hi.x && origin.y >= lo.y && origin.y <= hi.y)
+            if (origin.x > lo.x && origin.x < hi.x && origin.y > lo.y && origin.y < hi.y)
             {
                 float[] pen = { origin.x - lo.x, hi.x - origin.x, origin.y - lo.y, hi.y - origin.y };
                 Vector2[] normals = { Vector2.left, Vector2.right, Vector2.down, Vector2.up };
@@ -313,7 +313,7 @@ namespace UnityEngine
                 if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; n1 = -n1; }
                 if (t1 > tmin) { tmin = t1; nEnter = n1; }
                 if (t2 < tmax) tmax = t2;
-                if (tmin > tmax) return false;
+                if (tmin > tmax || tmax <= 1e-6f) return false;
             }
             Vector2 at = origin + dir * tmin;
             hit = new RaycastHit2D { collider = col, point = at - nEnter * r, normal = nEnter, distance = tmin };
