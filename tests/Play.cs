@@ -54,9 +54,11 @@ static class Play
         if (rb != null) rb.velocity = Vector2.zero;
     }
 
-    public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(); }
+    public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(); Check(); }
 
-    public static void Seconds(float s) { Engine.Run(s); }
+    static void Check() { if (Engine.Exceptions.Count > 0) throw new Exception(Engine.Exceptions[0].ToString()); }
+
+    public static void Seconds(float s) { Engine.Run(s); Check(); }
 
     public static void RunUntil(Func<bool> done, float maxSeconds = 60f)
     {
@@ -66,6 +68,7 @@ static class Play
             if (Time.time > end) throw new TimeoutException("condition not reached in " + maxSeconds + " s");
             Engine.Step();
         }
+        Check();
     }
 
     /// <summary>Plugs a pad in and presses its join button in the running match; runs until its sloth can be steered.</summary>

@@ -92,6 +92,8 @@ namespace UnityEngine
 
             World.RunStarts();
             World.RunPass("Update");
+            // Objects made during Update start before the invokes they may have scheduled run.
+            World.RunStarts();
             World.RunInvokes();
             World.RunCoroutines();
             Animator.UpdateAll(deltaTime);
