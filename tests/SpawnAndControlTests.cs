@@ -20,6 +20,8 @@ public class SpawningTests
             Assert.Equal(PlayerSpawner.SpawnerState.Spawned, s.myState);
             var sc = s.MySpawnedEntity.GetComponent<SlothController>();
             Assert.Same(s, sc.mySpawner);
+            Assert.Same(sc.transform, sc.spriteRenderer.transform.parent);
+            Assert.Same(sc.transform, sc.GetComponent<HoverboardUser>().hoverStatusBar.transform.parent);
             Assert.Contains(s.weaponPrefabsList, w => sc.GetComponent<WeaponUser>().myWeapon.name.StartsWith(w.name));
             Assert.Contains(s.mySkatePrefabsList, h => sc.GetComponent<HoverboardUser>().myHoverboard.name.StartsWith(h.name));
             Assert.Equal(s.myTeam, s.myPizzaGoal.GetComponent<PizzaGoal>().team);

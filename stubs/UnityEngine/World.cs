@@ -106,7 +106,7 @@ namespace UnityEngine
                     if (!c.m_Awoken)
                     {
                         c.m_Awoken = true;
-                        if (c is MonoBehaviour || c is Behaviour) Send(c, "Awake");
+                        Send(c, "Awake");
                         if (go.m_Destroyed || !go.activeInHierarchy) return;
                     }
                     if (c is Behaviour b && b.m_Enabled && !b.m_Live && !b.m_Destroyed)
