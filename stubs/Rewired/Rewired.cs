@@ -60,7 +60,6 @@ namespace Rewired
 
         public int id { get; internal set; }
         public abstract ControllerType type { get; }
-        public bool isConnected { get; internal set; } = true;
 
         /// <summary>Sets an element's value as the device reports it (stand-in only).</summary>
         public void SetElement(int elementId, float value) { m_Pending[elementId] = value; }
@@ -271,7 +270,6 @@ namespace Rewired
         public static Joystick ConnectJoystick(Joystick existing = null)
         {
             var j = existing ?? new Joystick { id = s_NextJoystickId++ };
-            j.isConnected = true;
             if (!s_Joysticks.Contains(j)) s_Joysticks.Add(j);
             ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(ControllerType.Joystick, j.id));
             return j;
@@ -281,7 +279,6 @@ namespace Rewired
         public static void DisconnectJoystick(Joystick j)
         {
             ControllerDisconnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(ControllerType.Joystick, j.id));
-            j.isConnected = false;
             s_Joysticks.Remove(j);
             foreach (var p in AllPlayers) p.controllers.RemoveController(j);
         }

@@ -77,14 +77,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (var c in m_Components)
-                if (!c.m_Destroyed && c is T t) list.Add(t);
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             T own = GetComponent<T>();
@@ -96,19 +88,6 @@ namespace UnityEngine
                 if (found != null) return found;
             }
             return default(T);
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            var list = new List<T>();
-            Collect(this, list);
-            return list.ToArray();
-        }
-
-        static void Collect<T>(GameObject go, List<T> list)
-        {
-            list.AddRange(go.GetComponents<T>());
-            foreach (var child in go.transform.m_Children) Collect(child.gameObject, list);
         }
 
         public void SendMessage(string methodName) { World.SendToObject(this, methodName, null, false); }
@@ -163,9 +142,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
         public bool CompareTag(string t) { return m_GameObject.CompareTag(t); }
         public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
@@ -203,12 +180,6 @@ namespace UnityEngine
 
     public class YieldInstruction { }
 
-    public class WaitForSeconds : YieldInstruction
-    {
-        internal float m_Seconds;
-        public WaitForSeconds(float seconds) { m_Seconds = seconds; }
-    }
-
     public class MonoBehaviour : Behaviour
     {
         public void Invoke(string methodName, float time) { World.AddInvoke(this, methodName, time, -1f); }
@@ -222,10 +193,6 @@ namespace UnityEngine
 
         public void CancelInvoke(string methodName) { World.CancelInvoke(this, methodName); }
 
-        public bool IsInvoking(string methodName) { return World.IsInvoking(this, methodName); }
-
         public Coroutine StartCoroutine(IEnumerator routine) { return World.StartCoroutine(this, routine); }
-
-        public void StopAllCoroutines() { World.StopCoroutines(this); }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static TextWriter ErrorOutput = Console.Error;
 
         public static void Log(object message) { Output.WriteLine(message); }
-        public static void LogWarning(object message) { Output.WriteLine("Warning: " + message); }
         public static void LogError(object message) { ErrorOutput.WriteLine("Error: " + message); }
 
         // Editor-only drawing and pausing: nothing happens in a build.

@@ -138,10 +138,7 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public struct RaycastHit2D
@@ -150,7 +147,6 @@ namespace UnityEngine
         public Vector2 point { get; internal set; }
         public Vector2 normal { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
 
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
@@ -240,7 +236,7 @@ namespace UnityEngine
         static void SendTo(Collider2D self, Collider2D other, string message, bool trigger)
         {
             if (self.m_Destroyed || other.m_Destroyed) return;
-            object arg = trigger ? (object)other : new Collision2D { collider = other, otherCollider = self };
+            object arg = trigger ? (object)other : new Collision2D { collider = other };
             self.gameObject.SendMessage(message, arg);
             var body = self.attachedRigidbody;
             if (body != null && body.gameObject != self.gameObject) body.gameObject.SendMessage(message, arg);
@@ -328,11 +324,6 @@ namespace UnityEngine
             foreach (var col in ActiveColliders(layerMask))
                 if (Cast(col, origin, dir, distance, radius, out var hit)) hits.Add(hit);
             return hits.OrderBy(x => x.distance).ToList();
-        }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return CastAll(origin, direction, distance, 0f, layerMask).FirstOrDefault();
         }
 
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)

@@ -11,13 +11,6 @@ namespace UnityEngine
 
         public Material() { name = "Default-Material"; }
 
-        public Material(Material source)
-        {
-            name = source.name;
-            m_Floats = new Dictionary<string, float>(source.m_Floats);
-            m_Colors = new Dictionary<string, Color>(source.m_Colors);
-        }
-
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
         public float GetFloat(string name) { return m_Floats.TryGetValue(name, out var v) ? v : 0f; }
@@ -29,9 +22,7 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public int width { get; private set; }
-        public int height { get; private set; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Sprite : Object
@@ -45,19 +36,12 @@ namespace UnityEngine
     public class Renderer : Component
     {
         [SerializeField] bool m_Enabled = true;
-        [SerializeField] Material m_SharedMaterial;
         [SerializeField] int m_SortingLayerID;
         Material m_Material;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public Material sharedMaterial { get { return m_SharedMaterial; } set { m_SharedMaterial = value; m_Material = null; } }
-
-        /// <summary>The renderer's own copy of its material, made on first use.</summary>
-        public Material material
-        {
-            get { return m_Material ?? (m_Material = m_SharedMaterial != null ? new Material(m_SharedMaterial) : new Material()); }
-            set { m_Material = value; }
-        }
+        /// <summary>The renderer's own material, made on first use (never shared with a clone).</summary>
+        public Material material { get { return m_Material ?? (m_Material = new Material()); } }
 
         public int sortingLayerID { get { return m_SortingLayerID; } set { m_SortingLayerID = value; } }
         public string sortingLayerName { get { return SortingLayer.IDToName(m_SortingLayerID); } set { m_SortingLayerID = SortingLayer.NameToID(value); } }

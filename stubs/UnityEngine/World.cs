@@ -291,11 +291,6 @@ namespace UnityEngine
             _invokes.RemoveAll(e => e.Cancelled);
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return _invokes.Any(e => ReferenceEquals(e.Target, target) && !e.Cancelled && e.Method == method);
-        }
-
         internal static void RunInvokes()
         {
             var due = _invokes.Where(e => e.Due <= Time.time + 1e-5f).OrderBy(e => e.Due).ToList();
@@ -328,11 +323,6 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (var co in _coroutines) if (ReferenceEquals(co.m_Owner, owner)) co.m_Done = true;
-        }
-
         static void Advance(Coroutine co)
         {
             try
@@ -340,7 +330,6 @@ namespace UnityEngine
                 if (co.m_Routine.MoveNext())
                 {
                     co.m_Wait = co.m_Routine.Current;
-                    if (co.m_Wait is WaitForSeconds w) co.m_Wait = Time.time + w.m_Seconds;
                 }
                 else co.m_Done = true;
             }
@@ -357,13 +346,7 @@ namespace UnityEngine
             {
                 if (co.m_Done) continue;
                 if (co.m_Owner.m_Destroyed || !co.m_Owner.gameObject.activeInHierarchy) { co.m_Done = true; continue; }
-                bool ready = co.m_Wait switch
-                {
-                    AsyncOperation op => op.isDone,
-                    float until => Time.time >= until,
-                    _ => true,
-                };
-                if (ready) Advance(co);
+                if (!(co.m_Wait is AsyncOperation op) || op.isDone) Advance(co);
             }
             _coroutines.RemoveAll(c => c.m_Done);
         }
