@@ -162,6 +162,8 @@ public class HumanControlTests
         var reticle = sc.GetComponentInChildren<Reticle>();
         Assert.True(reticle.transform.localPosition.y < -0.5f);
         Assert.Equal(sc.myTeamInfo.TeamColor, reticle.GetComponent<SpriteRenderer>().color);
+        Assert.True(reticle.GetComponent<SpriteRenderer>().enabled);
+        Assert.False(Play.Sloth(0).GetComponentInChildren<Reticle>().GetComponent<SpriteRenderer>().enabled);
     }
 
     [Fact]
@@ -228,6 +230,7 @@ public class HumanControlTests
         pad.SetElement(Game.Pad.X, 1f);
         Play.Frames(1);
         Assert.True(nuke.GetTimer() > 59.9f);
+        Assert.Contains(UnityEngine.Analytics.Analytics.Events, e => e.Key == "nukeReset");
     }
 
     [Fact]
