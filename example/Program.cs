@@ -81,6 +81,7 @@ public class EventLog
     readonly Dictionary<PlayerSpawner, int[]> _last = new Dictionary<PlayerSpawner, int[]>();
     bool _nukeWarning;
     float _nukeTimer;
+    bool _over;
 
     public EventLog(Match match) { _match = match; }
 
@@ -120,8 +121,6 @@ public class EventLog
             Say("Match over");
         }
     }
-
-    bool _over;
 
     public void PrintResult()
     {
