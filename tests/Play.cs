@@ -109,6 +109,17 @@ static class Play
         return weapon;
     }
 
+    /// <summary>Presses and releases the keyboard's join key.</summary>
+    public static Rewired.Keyboard PressJoinKey()
+    {
+        var keyboard = Rewired.ReInput.controllers.Keyboard;
+        keyboard.SetKey(KeyCode.Return, true);
+        Frames(2);
+        keyboard.SetKey(KeyCode.Return, false);
+        Frames(2);
+        return keyboard;
+    }
+
     public static T Spawn<T>(GameObject prefab, float x, float y) where T : Component
     {
         return EZ_Pooling.EZ_PoolManager.Spawn(prefab.transform, new Vector3(x, y, 0), Quaternion.identity).GetComponent<T>();

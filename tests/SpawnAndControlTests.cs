@@ -237,10 +237,7 @@ public class HumanControlTests
     public void TheMouseAimsTheKeyboardPlayersSloth()
     {
         Play.StartStill(bots: 3);
-        var keyboard = ReInput.controllers.Keyboard;
-        keyboard.SetKey(KeyCode.Return, true);
-        Play.Frames(2);
-        keyboard.SetKey(KeyCode.Return, false);
+        var keyboard = Play.PressJoinKey();
         Play.RunUntil(() => Play.Spawner(3).IsAlive());
         var sc = Play.Sloth(3);
         Play.Ready(sc);

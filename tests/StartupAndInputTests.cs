@@ -51,6 +51,11 @@ public class StartupTests
         Assert.Equal(4, Object.FindObjectsOfType<PlayerSpawner>().Length);
     }
 
+    static AudioMixer Mixer()
+    {
+        return (AudioMixer)typeof(BattleSlothsMain).GetField("_masterMixer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BattleSlothsMain.Instance);
+    }
+
     [Fact]
     public void SavedOptionsSetTheMixerLevelsAndDefaultsApplyWithoutThem()
     {
@@ -59,16 +64,14 @@ public class StartupTests
         string file = Path.Combine(Application.persistentDataPath, SaveLoad.FileName);
         File.WriteAllText(file, "{\"MusicVolume\": -12, \"SFXVolume\": -3.5}");
         LoadMain();
-        var mixer = (AudioMixer)typeof(BattleSlothsMain).GetField("_masterMixer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BattleSlothsMain.Instance);
-        Assert.True(mixer.GetFloat("musicVol", out float music));
-        Assert.True(mixer.GetFloat("sfxVol", out float sfx));
+        Assert.True(Mixer().GetFloat("musicVol", out float music));
+        Assert.True(Mixer().GetFloat("sfxVol", out float sfx));
         Assert.Equal(-12f, music);
         Assert.Equal(-3.5f, sfx);
 
         File.Delete(file);
         LoadMain();
-        mixer = (AudioMixer)typeof(BattleSlothsMain).GetField("_masterMixer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BattleSlothsMain.Instance);
-        mixer.GetFloat("musicVol", out music);
+        Mixer().GetFloat("musicVol", out music);
         Assert.Equal(0f, music);
     }
 
@@ -142,11 +145,7 @@ public class ControllerTests
     public void KeyboardAndMouseJoinTogetherWithTheirMapsEnabledAndEjectDisablesThem()
     {
         Play.Start(MatchSettings.GameMode.SlothHunt, bots: 3);
-        var keyboard = ReInput.controllers.Keyboard;
-        keyboard.SetKey(KeyCode.Return, true);
-        Play.Frames(2);
-        keyboard.SetKey(KeyCode.Return, false);
-        Play.Frames(2);
+        var keyboard = Play.PressJoinKey();
 
         Player four = ReInput.players.GetPlayer(3);
         Assert.True(four.controllers.hasMouse);
