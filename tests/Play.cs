@@ -22,7 +22,7 @@ static class Play
     {
         Debug.Output = TextWriter.Null;
         Debug.ErrorOutput = TextWriter.Null;
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "battlesloths-tests");
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "arena-game-tests");
         Match.Start(mode, seed, bots);
         beforeLevel?.Invoke();
         RunUntil(() => MatchSettings.Instance.GetMatchActive()

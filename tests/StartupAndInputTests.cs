@@ -59,7 +59,7 @@ public class StartupTests
     [Fact]
     public void SavedOptionsSetTheMixerLevelsAndDefaultsApplyWithoutThem()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "battlesloths-options-test");
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "arena-game-options-test");
         Directory.CreateDirectory(Application.persistentDataPath);
         string file = Path.Combine(Application.persistentDataPath, SaveLoad.FileName);
         File.WriteAllText(file, "{\"MusicVolume\": -12, \"SFXVolume\": -3.5}");
