@@ -31,12 +31,13 @@ public class GameModeOptions {
 
     /// <summary>
     /// The default option set of every mode, indexed by MatchSettings.GameMode. Slice hunt has no
-    /// target rule of its own, so it ends on its time limit like the timed modes.
+    /// target rule of its own, so it sets no slice target: it ends on its time limit like the timed
+    /// modes, the team with the most slices winning.
     /// </summary>
     public static GameModeOptions[] CreateDefaults() {
         return new GameModeOptions[] {
             // SliceHunt
-            new GameModeOptions(Option(MatchOptions.TARGETSLICES, 10), Option(MatchOptions.NUKETIMER, 60), Option(MatchOptions.TIMELIMIT, 180)),
+            new GameModeOptions(Option(MatchOptions.NUKETIMER, 60), Option(MatchOptions.TIMELIMIT, 180)),
             // TimedSliceHunt
             new GameModeOptions(Option(MatchOptions.NUKETIMER, 60), Option(MatchOptions.TIMELIMIT, 120)),
             // Goldenslice

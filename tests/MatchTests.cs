@@ -74,7 +74,12 @@ public class MatchEndTests
         Play.Seconds(5f);
         AssertRedWon();
 
-        EndBy(Mode.SliceHunt, p => { }, shortLimit);
+        EndBy(Mode.SliceHunt, p => p.AddPizza(12), shortLimit);
+        Assert.False(Play.Main.IsMatchOver());
+        Play.Seconds(5f);
+        AssertRedWon();
+
+        EndBy(Mode.TimedSlothHunt, p => { }, shortLimit);
         Play.Seconds(5f);
         Assert.True(Play.Main.IsMatchOver());
         Assert.Equal("No One", Play.Main.GetWinningTeamString());
@@ -118,33 +123,39 @@ public class ScoreTests
     [Fact]
     public void TheGoalShowsTheScoreItsMeterAndAnimatesANukeLoss()
     {
-        Play.StartStill(Mode.SliceHunt, bots: 2);
+        Play.StartStill(Mode.Goldenslice, bots: 2);
         var goal = Play.Spawner(0).myPizzaGoal.GetComponent<PizzaGoal>();
         var score = goal.transform.Find("Score").GetComponent<Text>();
         var meter = goal.GetComponent<SpriteRenderer>().material;
-        Play.Spawner(0).AddPizza(6);
+        Play.Spawner(0).AddPizza(4);
         Play.Frames(1);
-        Assert.Equal("6", score.text);
-        Assert.Equal(0.6f, meter.GetFloat("_Slices"), 3);
+        Assert.Equal("4", score.text);
+        Assert.Equal(0.8f, meter.GetFloat("_Slices"), 3);
         Assert.Equal(Play.Main.GetTeamInfo(BSTeam.TeamRed).TeamColor, meter.GetColor("_Color"));
 
         Play.Main.NukeScores();
         Play.Frames(1);
         var popup = goal.transform.Find("GotPoints");
-        Assert.Equal("NUKED -3PTS", popup.GetComponentInChildren<Text>().text);
+        Assert.Equal("NUKED -2PTS", popup.GetComponentInChildren<Text>().text);
         Assert.Equal(Color.red, score.color);
         Play.Seconds(1f);
-        int shown = int.Parse(score.text);
-        Assert.InRange(shown, 4, 5);
-        Play.Seconds(3.5f);
         Assert.Equal("3", score.text);
+        Play.Seconds(3.5f);
+        Assert.Equal("2", score.text);
         Assert.Equal(Color.white, score.color);
-        Assert.Equal(0.3f, meter.GetFloat("_Slices"), 3);
+        Assert.Equal(0.4f, meter.GetFloat("_Slices"), 3);
     }
 
     [Fact]
-    public void TheGoalMeterShowsLivesInLastSlothStandingAndKillsInSlothHunt()
+    public void TheGoalMeterShowsLivesInLastSlothStandingAndKillsInSlothHuntButNothingInSliceHunt()
     {
+        Play.StartStill(Mode.SliceHunt, bots: 2);
+        var sliceGoal = Play.Spawner(0).myPizzaGoal.GetComponent<PizzaGoal>();
+        Play.Spawner(0).AddPizza(6);
+        Play.Frames(1);
+        Assert.Equal("6", sliceGoal.transform.Find("Score").GetComponent<Text>().text);
+        Assert.Equal(1f, sliceGoal.GetComponent<SpriteRenderer>().material.GetFloat("_Slices"), 3);
+
         Play.StartStill(Mode.LastSlothStanding, bots: 2);
         var goal = Play.Spawner(0).myPizzaGoal.GetComponent<PizzaGoal>();
         Play.Frames(1);
