@@ -180,24 +180,22 @@ public class WeaponTests
     public void AnAmmoPickupFeedsOnlyTheWeaponThatFiresItsBullet()
     {
         Play.StartStill();
-        var holder = Play.At(0, -2, 2.5f);
-        var pistol = Play.Arm<Pistol>(holder, Game.Assets.Pistol);
-        int ammo = pistol.currentAmmo;
-        GameObject ammoPrefab = Engine.CreatePrefab("RifleAmmo");
-        ammoPrefab.AddComponent<BoxCollider2D>().isTrigger = true;
-        ammoPrefab.AddComponent<AmmoPickup>().ammoPrefab = Game.Assets.AssaultRifle.GetComponent<AssaultRifle>().bulletPrefab;
-        var rifleAmmo = Play.Spawn<AmmoPickup>(ammoPrefab, -2, 2.5f);
+        var ammo = Object.FindObjectsOfType<AmmoPickup>().OrderBy(a => a.transform.position.x).First();
+        Vector3 at = ammo.transform.position;
+        var sloth = Play.At(0, at.x, at.y + 2f);
+        Play.Arm<Shotgun>(sloth, Game.Assets.Shotgun);
+        Play.Place(sloth, at.x, at.y);
         Play.Frames(2);
-        Assert.True(rifleAmmo.gameObject.activeSelf);
-        Assert.Equal(ammo, pistol.currentAmmo);
+        Assert.True(ammo.gameObject.activeSelf);
 
-        rifleAmmo.ammoPrefab = pistol.bulletPrefab;
-        Play.Place(holder, 3, 2.5f);
+        Play.Place(sloth, at.x, at.y + 2f);
+        var pistol = Play.Arm<Pistol>(sloth, Game.Assets.Pistol);
+        int rounds = pistol.currentAmmo;
+        Play.Place(sloth, at.x, at.y);
         Play.Frames(2);
-        Play.Place(holder, -2, 2.5f);
-        Play.Frames(2);
-        Assert.Equal(ammo + 1, pistol.currentAmmo);
-        Assert.False(rifleAmmo.gameObject.activeSelf);
+        Assert.Equal(rounds + 1, pistol.currentAmmo);
+        Assert.False(ammo.gameObject.activeSelf);
+        Assert.Same(ammo.transform, EZ_Pooling.EZ_PoolManager.Spawn(Game.Assets.PistolAmmo.transform, at, Quaternion.identity));
     }
 
     [Fact]
