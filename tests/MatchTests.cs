@@ -283,16 +283,24 @@ public class HatTests
     }
 
     [Fact]
-    public void AMenuSlothWearsTheHatOfTheSpawnerItShows()
+    public void EachCharacterSelectSlothWearsTheHatOfItsSpawner()
     {
-        Play.StartStill(Mode.SlothHunt, bots: 2);
-        var menuSloth = new GameObject("MenuSloth");
-        var hatPoint = new GameObject("HatPoint");
-        hatPoint.transform.parent = menuSloth.transform;
-        menuSloth.AddComponent<SlothUI>().mySpawner = Play.Spawner(1);
-        menuSloth.AddComponent<HatWearer>().myHatTransform = hatPoint.transform;
+        Play.LoadMain();
+        for (int i = 0; i < 4; i++) Play.Spawner(i).myHatIndex = 3 - i;
+        Play.Main.LoadMenu(BattleSlothsMain.BSGameMenu.CharacterSelect);
         Play.Frames(3);
-        Assert.Equal("Hat1(Clone)", hatPoint.transform.GetChild(0).name);
+        var menu = GameObject.Find("CharacterSelect(Clone)");
+        Func<int, Transform> hatPoint = i => menu.transform.Find("MenuSloth" + (i + 1)).GetComponent<HatWearer>().myHatTransform;
+        Func<int, string[]> hats = i => Enumerable.Range(0, hatPoint(i).childCount).Select(c => hatPoint(i).GetChild(c))
+            .Where(h => h.gameObject.activeSelf).Select(h => h.name).ToArray();
+        for (int i = 0; i < 4; i++) Assert.Equal(new[] { "Hat" + (3 - i) + "(Clone)" }, hats(i));
+
+        Play.Spawner(2).myHatIndex = 0;
+        Play.Spawner(3).myHatIndex = 4;
+        Play.Frames(2);
+        Assert.Equal(new[] { "Hat0(Clone)" }, hats(2));
+        Assert.Empty(hats(3));
+        Assert.Equal(new[] { "Hat2(Clone)" }, hats(1));
     }
 }
 

@@ -17,6 +17,15 @@ static class Play
 
     public static SlothController Sloth(int player) { return Spawner(player).MySpawnedEntity.GetComponent<SlothController>(); }
 
+    /// <summary>Sets the engine up and loads the first scene only, as the game starts in its menus.</summary>
+    public static void LoadMain()
+    {
+        Debug.Output = TextWriter.Null;
+        Game.Setup(1);
+        Engine.LoadScene(Game.MainScene);
+        Engine.Step();
+    }
+
     /// <summary>Loads the first scene and the level with the given number of bots, and runs until they have spawned.</summary>
     public static void Start(MatchSettings.GameMode mode = MatchSettings.GameMode.SlothHunt, int bots = 4, int seed = 1, Action beforeLevel = null)
     {

@@ -7,18 +7,10 @@ using Xunit;
 
 public class StartupTests
 {
-    static void LoadMain()
-    {
-        Debug.Output = TextWriter.Null;
-        Game.Setup(1);
-        Engine.LoadScene(Game.MainScene);
-        Engine.Step();
-    }
-
     [Fact]
     public void LevelLoadKeepsTheSingletonsAndCoversTheLoadWithTheLoadingScreen()
     {
-        LoadMain();
+        Play.LoadMain();
         var main = BattleSlothsMain.Instance;
         var settings = MatchSettings.Instance;
         main.LoadLevel(Game.LevelScene);
@@ -39,7 +31,7 @@ public class StartupTests
     [Fact]
     public void ASecondCopyOfTheFirstSceneLeavesTheFirstSingletons()
     {
-        LoadMain();
+        Play.LoadMain();
         var main = BattleSlothsMain.Instance;
         var settings = MatchSettings.Instance;
         Engine.LoadScene(Game.MainScene);
@@ -63,14 +55,14 @@ public class StartupTests
         Directory.CreateDirectory(Application.persistentDataPath);
         string file = Path.Combine(Application.persistentDataPath, SaveLoad.FileName);
         File.WriteAllText(file, "{\"MusicVolume\": -12, \"SFXVolume\": -3.5}");
-        LoadMain();
+        Play.LoadMain();
         Assert.True(Mixer().GetFloat("musicVol", out float music));
         Assert.True(Mixer().GetFloat("sfxVol", out float sfx));
         Assert.Equal(-12f, music);
         Assert.Equal(-3.5f, sfx);
 
         File.Delete(file);
-        LoadMain();
+        Play.LoadMain();
         Mixer().GetFloat("musicVol", out music);
         Assert.Equal(0f, music);
     }
@@ -78,7 +70,7 @@ public class StartupTests
     [Fact]
     public void LoadMenuOpensTheMenuOfItsEnumAndReplacesTheLastOne()
     {
-        LoadMain();
+        Play.LoadMain();
         BattleSlothsMain.Instance.LoadMenu(BattleSlothsMain.BSGameMenu.Credits);
         Engine.Step();
         GameObject credits = GameObject.Find("Credits(Clone)");
