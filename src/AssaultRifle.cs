@@ -29,7 +29,7 @@ public class AssaultRifle : WeaponPickup {
 
 
          Vector3 eulerFacingAngle = Vector3.zero;
-         eulerFacingAngle.z = (Mathf.Atan(destination.y/destination.x))*Mathf.Rad2Deg;
+         eulerFacingAngle.z = (Mathf.Atan2(destination.y, destination.x))*Mathf.Rad2Deg;
          Quaternion rotation = new Quaternion();
          rotation.eulerAngles = eulerFacingAngle;
 

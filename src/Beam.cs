@@ -68,7 +68,7 @@ public class Beam : MonoBehaviour {
       {
          effect = EZ_Pooling.EZ_PoolManager.Spawn(hitEffect.transform, hitPos, rotation).gameObject;
       }
-      else
+      else if (effect != null)
       {
          effect.transform.position = hitPos;
          effect.transform.localRotation = rotation;

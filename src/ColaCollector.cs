@@ -9,8 +9,8 @@ public class ColaCollector : ObjectCollector {
     public override void Deliver()
     {
         // Stops at the first bomb that is not primed. Primed bombs sent before it stay sent and
-        // scored. The pop-up, clearing and sound are skipped, and the rest stay carried. An empty
-        // list still shows the pop-up and plays the sound.
+        // scored and leave the carried list. The pop-up, clearing and sound are skipped, and the
+        // rest stay carried. An empty list still shows the pop-up and plays the sound.
         foreach (GameObject obj in myFollowingObjects)
         {
             ColaBombComponent bomb = obj.GetComponent<ColaBombComponent>();
@@ -23,6 +23,7 @@ public class ColaCollector : ObjectCollector {
             }
             else
             {
+                while (myFollowingObjects.Peek() != obj) myFollowingObjects.Dequeue();
                 return;
             }
         }

@@ -90,7 +90,8 @@ public class HoverboardUser : MonoBehaviour
                 }
             }
 
-            hoverStatusBar.Percentage = batteryPercentage();
+            if (hoverStatusBar != null)
+                hoverStatusBar.Percentage = batteryPercentage();
 
             // Drains one unit per second of skating, so a maxBatteryLife of 3 allows 3 s of
             // hovering.

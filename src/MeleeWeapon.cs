@@ -301,7 +301,7 @@ public class MeleeWeapon : WeaponPickup
 					bullet.instigator = Instigator;
 					// UpdateChargeShot overwrites this with HolderAngle each physics step while
 					// the shot is held.
-					bullet.direction = -HolderAngle;
+					bullet.direction = HolderAngle;
 					
 					chargedShotBullet = bullet;
 					// Held still and harmless until ReleaseChargeShot restores the prefab's speed
@@ -341,6 +341,7 @@ public class MeleeWeapon : WeaponPickup
 	private void ResetBlock()
 	{
 		canBlock = CanBlock;
+		currentGuardLife = maxGuardLife;
 	}
 	
 	protected override void CreateProjectile(GameObject instigator, Vector3 origin, Vector3 destination)
@@ -383,7 +384,7 @@ public class MeleeWeapon : WeaponPickup
 				if(isBlocking)
 				{
 					// Each blocked hit costs one guard life. At zero the guard drops, and blocking
-					// returns after guardCooldownTime.
+					// returns with full life after guardCooldownTime.
 					currentGuardLife--;
 					if(currentGuardLife <= 0 )
 					{

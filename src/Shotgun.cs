@@ -27,15 +27,15 @@ public class Shotgun : WeaponPickup
 			Vector2 point = origin;
 			point += (direction.normalized * muzzleOffset);
 			
-			float pellet_direction_start = -angleRange;
-			// With angleRange 30 and 5 pellets the step is 12, giving pellets at -30, -18, -6, 6
-			// and 18 degrees.
+			// Each pellet takes the middle of its own equal share of the cone. With angleRange 30 and
+			// 5 pellets the step is 12, giving pellets at -24, -12, 0, 12 and 24 degrees.
+			float pellet_direction_start = -angleRange + angleRange / numPellets;
 			float pellet_direction_delta = (angleRange *2) / numPellets;
 			
 			
 			Vector3 rotation = Vector3.zero;
 			// All pellets spawn with this one rotation; only their direction differs.
-			rotation.z = Mathf.Atan(destination.y / destination.x) * Mathf.Rad2Deg;
+			rotation.z = Mathf.Atan2(destination.y, destination.x) * Mathf.Rad2Deg;
 			Quaternion angle = new Quaternion()
 			{
 				eulerAngles = rotation

@@ -37,10 +37,11 @@ public class SlothCameraScript : MonoBehaviour
 
     private void LateUpdate()
     {
-        // With no points of interest the camera keeps its last position and size.
+        // With no interesting points of interest the camera keeps its last position and size.
         if (PointOfInterest.ALL_POIS.Count > 0)
         {
             Rect boundingBox = GetBoundingBox();
+            if (float.IsInfinity(boundingBox.width)) return;
             // z is fixed at -10 to keep the camera in front of the 2D plane. The lerp factor is
             // applied per frame, not scaled by time, so follow speed depends on frame rate.
             transform.position = Vector3.Lerp(transform.position,

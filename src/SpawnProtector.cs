@@ -26,6 +26,7 @@ public class SpawnProtector : MonoBehaviour {
         transform.localScale = defaultScale;
         // Scale is restored before the timer starts, so a reused shield always begins at full
         // size.
+        CancelInvoke("DisableProtector");
         Invoke("DisableProtector", timeAlive);
         GetComponent<MeshRenderer>().material.SetColor("_Color", myTeamInfo.TeamColor);
         GetComponent<MeshRenderer>().material.SetColor("_HightlightColor", myTeamInfo.HighlightColor);

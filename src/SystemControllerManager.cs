@@ -65,7 +65,7 @@ public class SystemControllerManager : MonoBehaviour
 		foreach (var spawner in BattleSlothsMain.Instance.myPlayerSpawners)
 		{
 			// Connected with zero joysticks marks a slot whose pad was unplugged.
-			if (spawner.Connected && spawner.RewiredPlayer.controllers.joystickCount <= 0)
+			if (spawner.Connected && spawner.RewiredPlayer.controllers.joystickCount <= 0 && !spawner.RewiredPlayer.controllers.hasMouse)
 			{
 				return spawner.RewiredPlayer;
 			}
@@ -101,7 +101,7 @@ public class SystemControllerManager : MonoBehaviour
 
 	private void ReturnJoystickToSystem(Player player)
 	{
-		foreach (var c in player.controllers.Controllers)
+		foreach (var c in player.controllers.Controllers.ToList())
 		{
 			ReInput.players.SystemPlayer.controllers.AddController(c, true);
 		}
@@ -248,7 +248,6 @@ public class SystemControllerManager : MonoBehaviour
 
 	public void Eject(Player player)
 	{
-		ReturnJoystickToSystem(player);
 		if (player.controllers.hasMouse)
 		{
 			//disable keyboard maps
@@ -266,6 +265,7 @@ public class SystemControllerManager : MonoBehaviour
 			//Send it to the system
 			AssignKeyboardMouseToSystem(player.controllers.Keyboard, player.controllers.Mouse);
 		}
+		ReturnJoystickToSystem(player);
 	}
 
 

@@ -29,9 +29,9 @@ public class UITakeFocus : MonoBehaviour
 
 	private void Update()
 	{
-		// Reclaim selection whenever the first-selected object is cleared, so keyboard and gamepad
+		// Reclaim selection whenever the current selection is cleared, so keyboard and gamepad
 		// navigation keep a target.
-		if (EventSystem.current.firstSelectedGameObject == null)
+		if (EventSystem.current.currentSelectedGameObject == null)
 		{
 			SetObject();
 		}

@@ -236,8 +236,8 @@ public class WeaponUser : MonoBehaviour {
     }
 
     public bool CanPickup() {
-        // The pickup in range must also be spawned.
-        return _weaponPickupInRange != null && _weaponPickupInRange.spawned;
+        // The pickup in range must also be spawned and still lying dropped.
+        return _weaponPickupInRange != null && _weaponPickupInRange.spawned && _weaponPickupInRange.dropped;
     }
 
     public bool PickUpCompatibleAmmo(GameObject ammo) {

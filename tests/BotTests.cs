@@ -25,6 +25,20 @@ public class BotTests
     }
 
     [Fact]
+    public void AStuckBotSearchesAgainForItsOwnTarget()
+    {
+        Solo();
+        var bot = Play.Sloth(0);
+        Play.Freeze(bot);
+        var agent = bot.GetComponent<AIPath2D>();
+        agent.enabled = true;
+        Vector3 goal = bot.transform.position;
+        agent.target.position = goal;
+        Play.Seconds(2.5f);
+        Assert.Equal(goal, agent.target.position);
+    }
+
+    [Fact]
     public void ABotTradesUpForABetterWeaponNearbyButNotDown()
     {
         Solo();

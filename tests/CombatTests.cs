@@ -58,7 +58,12 @@ public class WeaponTests
         var angles = Object.FindObjectsOfType<Bullet>().Select(b => Mathf.Atan2(b.direction.y, b.direction.x) * Mathf.Rad2Deg).OrderBy(a => a).ToArray();
         Assert.Equal(shotgun.numPellets, angles.Length);
         float step = shotgun.angleRange * 2 / shotgun.numPellets;
-        for (int i = 0; i < angles.Length; i++) Assert.Equal(-shotgun.angleRange + step * i, angles[i], 2);
+        for (int i = 0; i < angles.Length; i++) Assert.Equal(-shotgun.angleRange + step / 2 + step * i, angles[i], 2);
+
+        shooter.Aim(new Vector2(-1, 0));
+        Play.Seconds(1f);
+        shooter.GetComponent<WeaponUser>().FireWeapon();
+        Assert.All(Object.FindObjectsOfType<Bullet>(), b => Assert.True(Vector2.Dot(b.transform.TransformDirection(Vector3.right), b.direction) > 0f));
 
         Play.Seconds(1f);
         var rifle = Play.Arm<AssaultRifle>(shooter, Game.Assets.AssaultRifle);
@@ -83,7 +88,8 @@ public class WeaponTests
         for (int i = 0; i < 40; i++) { user.FireWeapon(); Engine.Step(); }
         Assert.True(hidden.IsAlive());
         Assert.True(laser.battery < 1f - laser.startDrain);
-        var line = Object.FindObjectOfType<Beam>().GetComponent<LineRenderer>();
+        var beam = Object.FindObjectOfType<Beam>();
+        var line = beam.GetComponent<LineRenderer>();
         Assert.InRange(line.GetPosition(1).x, 3.4f, 3.6f);
 
         shooter.Aim(new Vector2(0, 1));
@@ -91,6 +97,11 @@ public class WeaponTests
         Assert.False(open.IsAlive());
         user.StopFiring();
         Assert.False(laser.beamIsOn);
+
+        beam.hitEffect = null;
+        shooter.Aim(new Vector2(1, 0));
+        for (int i = 0; i < 10; i++) { user.FireWeapon(); Play.Frames(1); }
+        Assert.True(laser.beamIsOn);
     }
 
     [Fact]
@@ -146,6 +157,58 @@ public class WeaponTests
         user.StopFiring();
         Assert.True(charged.IsLethal);
         Assert.True(charged.bulletSpeed > 0f);
+
+        Play.Seconds(0.5f);
+        user.FireWeapon();
+        Play.RunUntil(() => Object.FindObjectsOfType<Bullet>().Any(b => b.name.StartsWith("SwordShot") && !b.IsLethal), 2f);
+        var quick = Object.FindObjectsOfType<Bullet>().Single(b => b.name.StartsWith("SwordShot") && !b.IsLethal);
+        user.StopFiring();
+        Assert.True(quick.direction.x > 0f);
+    }
+
+    [Fact]
+    public void AGuardBrokenByBlockedHitsComesBackWithItsFullLife()
+    {
+        Play.StartStill();
+        var holder = Play.At(0, -2, 2.5f);
+        var model = Game.Assets.Sword.GetComponent<MeleeWeapon>();
+        model.CanDoChargeShot = false;
+        model.maxGuardLife = 2;
+        var sword = Play.Arm<MeleeWeapon>(holder, Game.Assets.Sword);
+        var user = holder.GetComponent<WeaponUser>();
+        System.Func<bool> guardsAfterAHit = () =>
+        {
+            var bullet = Play.Spawn<Bullet>(Game.Assets.Pistol.GetComponent<Pistol>().bulletPrefab, 1f, 2.5f);
+            Play.Place(bullet, 1f, 2.5f);
+            bullet.instigator = Play.Sloth(1).gameObject;
+            bullet.direction = Vector2.left;
+            Play.Seconds(0.4f);
+            return Mathf.Abs(sword.transform.eulerAngles.z - 90f) < 1f;
+        };
+        user.FireWeapon();
+        Play.Seconds(0.5f);
+        Assert.True(guardsAfterAHit());
+        Assert.False(guardsAfterAHit());
+
+        Play.Seconds(sword.guardCooldownTime);
+        user.StopFiring();
+        user.FireWeapon();
+        Play.Seconds(0.5f);
+        Assert.True(guardsAfterAHit());
+    }
+
+    [Fact]
+    public void AWeaponOneSlothPicksUpCannotBeTakenByAnotherStandingOnIt()
+    {
+        Play.StartStill();
+        var first = Play.At(0, -3, 2.5f).GetComponent<WeaponUser>();
+        var second = Play.At(1, -3, 2.5f).GetComponent<WeaponUser>();
+        var pistol = Play.Spawn<Pistol>(Game.Assets.Pistol, -3, 2.5f);
+        Play.Frames(2);
+        first.PickupWeapon();
+        second.PickupWeapon();
+        Assert.Same(pistol, first.myWeapon);
+        Assert.NotSame(pistol, second.myWeapon);
     }
 
     [Fact]
@@ -373,6 +436,19 @@ public class DeathTests
         Play.Place(red, 0, 2.5f);
         Play.Frames(2);
         Assert.False(protector.gameObject.activeSelf);
+
+        protector.gameObject.SetActive(true);
+        protector.MakeLive();
+        Play.Seconds(1f);
+        Play.Place(red, protector.transform.position.x, protector.transform.position.y);
+        Play.Frames(2);
+        Play.Place(red, 0, 2.5f);
+        Play.Frames(2);
+        Assert.False(protector.gameObject.activeSelf);
+        protector.gameObject.SetActive(true);
+        protector.MakeLive();
+        Play.Seconds(protector.timeAlive - 0.5f);
+        Assert.True(protector.gameObject.activeSelf);
     }
 }
 
@@ -402,5 +478,10 @@ public class HoverboardTests
         Assert.InRange(board.CurrentBatteryPercentage, 0.1f, 0.25f);
         Play.Seconds(board.myHoverEndTime + 0.1f);
         Assert.Equal(sc.myDefaultDrag, rb.drag);
+
+        board.hoverStatusBar = null;
+        board.SetIsSkating(true);
+        Play.Frames(5);
+        Assert.True(board.GetIsSkating());
     }
 }

@@ -236,6 +236,9 @@ public class CameraTests
         Assert.InRange(cam.orthographicSize, 6f, 7.5f);
 
         foreach (var poi in PointOfInterest.ALL_POIS) poi.IsInteresting = false;
+        Vector3 kept = cam.transform.position;
+        Play.Frames(2);
+        Assert.Equal(kept, cam.transform.position);
         Play.Sloth(0).GetComponent<PointOfInterest>().IsInteresting = true;
         Play.Place(Play.Sloth(0), 3, 2.5f);
         Play.Seconds(8f);
@@ -354,7 +357,6 @@ public class UiHelperTests
         Play.Frames(1);
         GameObject button = GameObject.Find("Options(Clone)").transform.Find("Button").gameObject;
         Assert.Same(button, EventSystem.current.currentSelectedGameObject);
-        EventSystem.current.firstSelectedGameObject = null;
         EventSystem.current.SetSelectedGameObject(null);
         Play.Frames(1);
         Assert.Same(button, EventSystem.current.firstSelectedGameObject);

@@ -141,6 +141,25 @@ public class ColaBombTests
     }
 
     [Fact]
+    public void APrimedBombDeliveredAheadOfAnUnprimedOneScoresOnceAndLeavesTheCarriedList()
+    {
+        Play.StartStill(MatchSettings.GameMode.Colabomb);
+        var bomb = WaitForBomb();
+        var sloth = Play.At(0, bomb.transform.position.x, bomb.transform.position.y);
+        Play.Place(sloth, 0, 2.5f);
+        Play.Seconds(bomb.shakeTimeNeeded + 0.5f);
+        var second = Play.Spawn<ColaBombComponent>(Game.Assets.ColaBomb, 0, 2.5f);
+        Play.Frames(2);
+        Assert.Same(sloth.MyColaCollector, second.currentOwner);
+
+        Vector3 rival = Play.Spawner(1).myPizzaGoal.transform.position;
+        Play.Place(sloth, rival.x, rival.y);
+        Play.Frames(5);
+        Assert.Equal(1, Play.Spawner(0).myBombPoints);
+        Assert.Equal(1, sloth.MyColaCollector.GetNumObjects());
+    }
+
+    [Fact]
     public void ADroppedBombKeepsItsShakeTimeAndStaysPrimedUntilRespawned()
     {
         Play.StartStill(MatchSettings.GameMode.Colabomb);

@@ -144,6 +144,7 @@ public class ControllerTests
         Assert.True(four.controllers.ContainsController(keyboard));
         foreach (var map in four.controllers.maps.GetAllMaps()) Assert.True(map.enabled);
         Play.RunUntil(() => Play.Spawner(3).IsAlive());
+        Assert.True(SystemOwns(ReInput.ConnectJoystick()));
 
         Play.Spawner(3).Eject();
         Assert.False(four.controllers.hasMouse);

@@ -31,7 +31,6 @@ namespace Battlesloths
 		  		// is pushed sideways, alternating +90 and -90 degrees each time.
 		  		if (timeSinceLastMove > MAX_STOPPED_TIME) {
 		  			Debug.Log("-- Got stuck on path, searching for new path.");
-					target.position = Vector3.zero;
 		  			timeSinceLastMove = 0.0F;
 					SearchPath();
 

@@ -200,7 +200,7 @@ namespace Rewired
 
             public bool ContainsController(Controller controller) { return m_Owned.Contains(controller); }
 
-            public IList<Controller> Controllers { get { return m_Owned.ToList(); } }
+            public IEnumerable<Controller> Controllers { get { return m_Owned; } }
             public IList<Joystick> Joysticks { get { return m_Owned.OfType<Joystick>().ToList(); } }
             public Keyboard Keyboard { get { return ReInput.controllers.Keyboard; } }
             public Mouse Mouse { get { return ReInput.controllers.Mouse; } }
