@@ -101,7 +101,7 @@ public class FollowingObjectComponent : PoolSpawned {
                     // A squared distance under 0.1 means within about 0.32 units of the goal.
                     Delivered();
 
-                    EZ_Pooling.EZ_PoolManager.Despawn(base.gameObject.transform);
+                    EZ_Pooling.EZ_PoolManager.Despawn(gameObject.transform);
                 }
                 goalPosition = GetPathPoint();
                 break;

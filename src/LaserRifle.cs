@@ -58,7 +58,7 @@ public class LaserRifle : WeaponPickup {
                return;
             }
 
-            Beam _beam = (Beam)beam.GetComponent<Beam>();
+            Beam _beam = beam.GetComponent<Beam>();
 
             if (_beam == null)
             {

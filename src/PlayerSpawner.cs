@@ -426,7 +426,7 @@ public class PlayerSpawner : MonoBehaviour {
     public void NukeScore() {
         myTeamInfo.Nuke();
         // Halves bomb points, rounding up: 5 becomes 3, 1 stays 1 and 0 stays 0.
-        myBombPoints = (int)Mathf.CeilToInt(myBombPoints / 2.0f);
+        myBombPoints = Mathf.CeilToInt(myBombPoints / 2.0f);
     }
 
     /// <summary>

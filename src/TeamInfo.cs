@@ -117,7 +117,7 @@ public class TeamInfo : MonoBehaviour {
 		if (_currentSlices == 0)
 			return; 
 	
-		int newNukedSlices = Mathf.FloorToInt((float)_currentSlices/2.0f);
+		int newNukedSlices = Mathf.FloorToInt(_currentSlices/2.0f);
 		_nukedSlices += newNukedSlices;
 		_currentSlices -= newNukedSlices;
 	}

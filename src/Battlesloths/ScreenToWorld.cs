@@ -111,10 +111,10 @@ namespace Battlesloths
                 return TaskStatus.Failure;
             }
 
-            PoolSpawned component = target.Value.GetComponent<PoolSpawned>();
+            PoolSpawned poolSpawned = target.Value.GetComponent<PoolSpawned>();
             // An inactive pool entry can remain active in the scene, so the spawned flag is what
             // tells a live target from a parked one.
-            if ((bool)component && !component.spawned)
+            if (poolSpawned && !poolSpawned.spawned)
             {
                 return TaskStatus.Failure;
             }
