@@ -44,9 +44,9 @@ public class ColaCollector : ObjectCollector {
                 bomb.currentOwner = null;
                 bomb.SetState(FollowingObjectComponent.FollowingObjectState.OnGround);
                 bomb.UpdateParentPosition(gameObject.transform.position);
-                var js = bomb.GetComponentInChildren<BoxCollider2D>();
-                if (js)
-                    js.isTrigger = false;
+                var col = bomb.GetComponentInChildren<BoxCollider2D>();
+                if (col)
+                    col.isTrigger = false;
                 var rb = bomb.GetComponentInChildren<Rigidbody2D>();
                 if (rb)
                 {

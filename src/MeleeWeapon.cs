@@ -159,8 +159,8 @@ public class MeleeWeapon : WeaponPickup
 			// A swing lasts fireRate seconds. Quaternion.Slerp clamps progress above 1 to the end
 			// pose.
 			float arcProgress = (Time.time - swipeTimeStart) / fireRate;
-			Quaternion rotateRed = Quaternion.Slerp(beginningSwordArc , endSwordArc, arcProgress);
-			transform.localRotation = rotateRed;
+			Quaternion arcRotation = Quaternion.Slerp(beginningSwordArc , endSwordArc, arcProgress);
+			transform.localRotation = arcRotation;
 			if(arcProgress >= 1)
 			{
 				// The held orientation is restored before PostSwipe starts any guard or charge.
@@ -184,12 +184,7 @@ public class MeleeWeapon : WeaponPickup
 	private Vector2 find_perp(Vector2 v, float desired_length)
 	{
 
-		//first find the length of the vector v
-		float length = Mathf.Sqrt(Mathf.Pow(v.x,2) + Mathf.Pow(v.y,2));
-
-		double lerp_val = ((double)desired_length)/((double)length);
-
-		return new Vector2((float)(-desired_length*v.y), (float)(desired_length*v.x));
+		return new Vector2(-desired_length*v.y, desired_length*v.x);
 
 	}
 

@@ -27,8 +27,8 @@ public class WeaponSpawner : MonoBehaviour {
 
       // weaponPrefabs must not be empty. The int Random.Range excludes its maximum, so every index
       // is valid.
-      GameObject spawnedTransform = EZ_Pooling.EZ_PoolManager.Spawn(weaponPrefabs[Random.Range(0, weaponPrefabs.Length)].transform, transform.position, Quaternion.identity).gameObject;
-      _weapon = spawnedTransform.GetComponent<WeaponPickup>();
+      GameObject spawnedWeapon = EZ_Pooling.EZ_PoolManager.Spawn(weaponPrefabs[Random.Range(0, weaponPrefabs.Length)].transform, transform.position, Quaternion.identity).gameObject;
+      _weapon = spawnedWeapon.GetComponent<WeaponPickup>();
 
       _timerOn = false;
 
