@@ -90,7 +90,7 @@ namespace Battlesloths
 					if (closestObject.Value == null)
 	                {
 	                    closestObject.Value = go;
-                        closestdist = Vector2.Distance(go.transform.position, mypos);;
+                        closestdist = Vector2.Distance(go.transform.position, mypos);
                     }
                     else
                     {
